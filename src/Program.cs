@@ -55,7 +55,7 @@ namespace pgk
                         string[] lines = System.IO.File.ReadAllLines(Directory.GetCurrentDirectory() + "\\softlist.ini", Encoding.Default);
                         for (int a = 0; a < lines.Length; a++)
                         {
-                            if (lines[a].Contains(args[1]))
+                            if (lines[a].EndsWith("=" + args[1]))
                             {
                                 string[] softnames = lines[a].Split('=');
                                 sLink = ini.IniReadValue("softlink", "sl" + softnames[0].Replace("sn", ""));
@@ -125,7 +125,7 @@ namespace pgk
             public void DL(string url)
             {
                 Process p = new Process();
-                p.StartInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
+                p.StartInfo.WorkingDirectory = Directory.GetCurrentDirectory();
                 p.StartInfo.UseShellExecute = false;
                 p.StartInfo.RedirectStandardOutput = true;
                 p.StartInfo.FileName = "curl.exe";//要执行的程序名称

@@ -77,17 +77,20 @@ namespace pgk.Tests
         [Fact]
         public void InstallUnpacksIntoSoftAndDeletesTheArchive()
         {
-            string zip = Path.Combine(dir, "repo", "hello.zip");
-            Directory.CreateDirectory(Path.GetDirectoryName(zip));
-            using (ZipArchive archive = ZipFile.Open(zip, ZipArchiveMode.Create))
-            using (StreamWriter writer = new StreamWriter(archive.CreateEntry("tool/bin/hello.txt").Open()))
-                writer.Write("hello");
-            File.WriteAllText(Path.Combine(dir, "softlist.ini"),
-                "[softlink]\nsl0=file://" + zip + "\n[softname]\nsn0=hello\n[softinfo]\nsi0=hello tool\n");
+            string repo = Path.Combine(dir, "repo");
+            Directory.CreateDirectory(repo);
+            foreach (string name in new[] { "hello", "hellotwo" })
+                using (ZipArchive archive = ZipFile.Open(Path.Combine(repo, name + ".zip"), ZipArchiveMode.Create))
+                using (StreamWriter writer = new StreamWriter(archive.CreateEntry("tool/bin/" + name + ".txt").Open()))
+                    writer.Write(name);
+            File.WriteAllText(Path.Combine(dir, "softlist.ini"), "[softlink]\nsl0=file://" + repo + "/hello.zip\nsl1=file://" + repo +
+                "/hellotwo.zip\n[softname]\nsn0=hello\nsn1=hellotwo\n[softinfo]\nsi0=hello tool\nsi1=another tool\n");
 
             Run("-i hello");
 
             Assert.Equal("hello", File.ReadAllText(Path.Combine(dir, "soft", "tool", "bin", "hello.txt")));
+            //只装名字完全相同的那一个，不装名字里含有它的 hellotwo
+            Assert.False(File.Exists(Path.Combine(dir, "soft", "tool", "bin", "hellotwo.txt")));
             Assert.False(File.Exists(Path.Combine(dir, "hello.zip")));
         }
     }
