@@ -18,7 +18,6 @@ namespace pgk
             {
                 try
                 {
-                    int argslength = args.Length;
                     if (args[0] == "-h" || args[0] == "--help")
                     {
                         Console.ForegroundColor = ConsoleColor.Blue;
