@@ -73,7 +73,7 @@ namespace pgk
                                     downfilefunc.DeCompressor(zpath, tpath);
 
                                     Console.WriteLine("解压完成");
-                                    File.Delete(Directory.GetCurrentDirectory() + "\\" + Path.GetFileName(sLink));
+                                    File.Delete(zpath);
                                     Console.WriteLine("清除压缩包，按任意键继续...");
                                     Console.ForegroundColor = ConsoleColor.Gray;
                                 }
